@@ -211,7 +211,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
 				DWATTHelper.logEvent("Click", "Share_Clear", "Reward");
 
-				var item = new RewardItem()
+				var rewardItem = new RewardItem()
 				{
 					Type = REWARD_ITEM_TYPE.COIN,
 					Count = rewardCoin,
@@ -219,7 +219,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 					Description = "CONGRATULATION!\nYOU GAIN FREE COINS!"
 				};
 
-				PopupQueue.Show("RewardPopup", item);
+				PopupQueue.Show("RewardPopup", rewardItem);
 			}
 			else
 			{

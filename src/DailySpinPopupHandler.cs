@@ -41,7 +41,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	private int[] itemCounts = new int[] { 1, 1, 1, 10, 1, 20, 1, 1, 1, 50 };
 	private string[] itemSpriteNames = new string[] { "item_move", "item_hammer", "item_missle_horizontal", "50coins", "rainbow", "550coins", "bomb_yellow", "item_missle_vertical", "h_red", "1300coins" };
 	private string[] itemNames = new string[] { "Add 5 moves", "Fork", "Red Rotor", "Coin", "Star Fruit", "Coin", "Wrapped Fruit", "Blue Rotor", "Lined Fruit", "Coin" };
-	private string[] itemids = new string[] { "time_or_move", "hammer", "hmissile", "coin", "rainbow", "coin", "bomb", "vmissile", "liner", "coin" };
+	private string[] itemids = new string[] { "timer_or_move", "hammer", "hmissile", "coin", "rainbow", "coin", "bomb", "vmissile", "liner", "coin" };
 	private bool isRewardAniStarted = false;
 	private Holoville.HOTween.Tweener characterTweener;
 

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The level editor's goal settings.
+public class EditWinningConditions : MonoBehaviour
+{
+}

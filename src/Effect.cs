@@ -1,0 +1,7 @@
+// The namespace RibbonPopupHandler imports; it uses nothing from it.
+namespace Effect
+{
+	internal static class Placeholder
+	{
+	}
+}

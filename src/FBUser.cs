@@ -1,0 +1,5 @@
+// A friend shown on an FBFriendCard.
+public class FBUser
+{
+	public string Name;
+}

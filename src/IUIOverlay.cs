@@ -1,0 +1,7 @@
+// An overlay handler (names as the implementers spell them).
+public interface IUIOverlay
+{
+	void OnEnterUIOveray(object param);
+
+	void OnLeaveUIOveray();
+}

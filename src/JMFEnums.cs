@@ -1,0 +1,23 @@
+public enum JMF_GAMESTATE
+{
+	NONE,
+	READY,
+	PLAY,
+	PAUSE,
+	BONUS,
+	GAMEOVER
+}
+
+public enum JMF_DIRECTION
+{
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT
+}
+
+public enum TREASURE_TYPE
+{
+	ICE_POP,
+	ICECREAM_CONE
+}

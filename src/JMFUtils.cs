@@ -1,0 +1,6 @@
+// Shortcuts into the core.
+public static class JMFUtils
+{
+	// The GameManager of the open play scene.
+	public static GameManager GM;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A cell of the level editor's board.
+public class LECell : MonoBehaviour
+{
+}

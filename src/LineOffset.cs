@@ -1,0 +1,6 @@
+// Which side of an outline BMTool.CreateBoundMeshFromBlocks sets its strip on.
+public enum LineOffset
+{
+	Inner,
+	Outer
+}

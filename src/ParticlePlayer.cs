@@ -1,0 +1,24 @@
+using System.Collections;
+using UnityEngine;
+
+// A pooled particle effect: Play starts its particle systems and returns it to its pool after duration.
+public class ParticlePlayer : BMRecycler
+{
+	public float duration = 1f;
+
+	public void Play()
+	{
+		foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
+		{
+			ps.Play();
+		}
+		StopAllCoroutines();
+		StartCoroutine(CoRecycle());
+	}
+
+	IEnumerator CoRecycle()
+	{
+		yield return new WaitForSeconds(duration);
+		Recycle();
+	}
+}
