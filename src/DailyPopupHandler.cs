@@ -147,12 +147,11 @@ public class DailyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 			});
 		}));
 
-		// The label counts up from the balance read after Gain, so the shown end value adds the
-		// reward a second time on top of that read.
+		// The label counts up to the balance read after Gain.
 		if (cell.Type == DAILY_ITEM_TYPE.COIN)
 		{
 			int coin = Wallet.GetItemCount("coin");
-			coinText.IncreaseNumberWithAnimation(coin + cell.RewardCount, 0.5f, null);
+			coinText.IncreaseNumberWithAnimation(coin, 0.5f, null);
 		}
 	}
 

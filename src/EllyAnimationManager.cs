@@ -33,7 +33,8 @@ public class EllyAnimationManager : MonoBehaviour {
 		if(isDancing && playTime > 3.0f)
 		{
 			isDancing = false;
-			StopAnimation();
+			// Not StopAnimation: that stopped the periodic animations for good after a dance.
+			playTime = 0.0f;
 			animator.Play("Idle");
 		}
 			

@@ -623,8 +623,9 @@ public class GameManager : MonoBehaviour
 			RemainTime = Mathf.Max(0f, RemainTime - Time.deltaTime);
 		}
 		Refill();
-		// Bottom row first, so a piece that drops a row is not moved twice in one frame.
-		for (int y = 0; y < 9; y++)
+		// Bottom row first, so a piece that drops a row is not moved twice in one frame. Nothing
+		// falls while an item's line of delayed hits sweeps on, so no piece slips out of the line.
+		for (int y = 0; y < 9 && pendingHits == 0; y++)
 		{
 			for (int x = 0; x < 9; x++)
 			{
@@ -1070,7 +1071,15 @@ public class GameManager : MonoBehaviour
 				return;
 			}
 		}
-		Fill();
+		// No order of these pieces works: the plain jewels get new colours instead.
+		cells.Sort((p, q) => p.PT.Y != q.PT.Y ? p.PT.Y - q.PT.Y : p.PT.X - q.PT.X);
+		for (int tries = 0; tries < 20 && !HasMove(); tries++)
+		{
+			foreach (Board b in cells.FindAll(c => c.PD == jewel))
+			{
+				Replace(b, jewel, SafeColor(b));
+			}
+		}
 	}
 	#endregion
 

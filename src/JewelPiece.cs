@@ -21,7 +21,7 @@ public class JewelPiece : PieceDefinition
 		if (GM.CurrentLevel.isYetiGame && attack != null && gp.ColorIndex >= 0 && gp.ColorIndex < attack.Length
 			&& attack[gp.ColorIndex] && Yeti.Current != null)
 		{
-			YetiAttackBall ball = BMPool.GetItem<YetiAttackBall>("YetiAttackBall", GM.transform);
+			YetiAttackBall ball = GM.GetEffect<YetiAttackBall>("YetiAttackBall");
 			if (ball != null)
 			{
 				ball.SetSprite(GetMold(gp.ColorIndex).GetComponent<SpriteRenderer>().sprite);

@@ -31,6 +31,14 @@ public class MultiMission : MonoBehaviour
     /// </summary>
     public void UpdateMission()
     {
+        FillSlots();
+        // The early returns once four slots are full skip the layout at the end of FillSlots.
+        if (targetMode.Count >= MAX_COUNT)
+            SettingTargetObject(false);
+    }
+
+    private void FillSlots()
+    {
         // Runs before any handler is added, so calling this again for a new level never leaves a
         // handler subscribed twice.
         DeleteEvent();
@@ -45,9 +53,8 @@ public class MultiMission : MonoBehaviour
         // bgice
         if (JMFUtils.GM.CurrentLevel.isClearShadedGame)
         {
-            // Each early return once four slots are full also skips SettingTargetObject, so the
-            // slots turned on by the SetActive calls above keep their old positions and scoreLabel
-            // is left as it was.
+            // Each early return once four slots are full skips the rest; UpdateMission lays the
+            // slots out then.
             if (targetCount >= MAX_COUNT)
                 return;
             multiTargets[targetCount].SetActive(true);

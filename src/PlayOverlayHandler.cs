@@ -445,7 +445,9 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
             return;
         }
 
-        if( Wallet.GetItemCount( "hammer" ) > 0 ) {
+        // Switching off only unequips: setting IsOn by code (the unequip after the last item is spent,
+        // the forced off below) sends this message again, and no buy popup may open for it.
+        if( Wallet.GetItemCount( "hammer" ) > 0 || toggle.IsOn == false ) {
             if( toggle.IsOn == true ) {
                 Equipment = GAME_ITEM.HAMMER;
             } else {
@@ -470,7 +472,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
             return;
         }
 
-        if( Wallet.GetItemCount( "cross" ) > 0 ) {
+        if( Wallet.GetItemCount( "cross" ) > 0 || toggle.IsOn == false ) {
             if( toggle.IsOn == true ) {
                 Equipment = GAME_ITEM.CROSS_BOOM;
             } else {
@@ -493,7 +495,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
             return;
         }
 
-        if( Wallet.GetItemCount( "hmissile" ) > 0 ) {
+        if( Wallet.GetItemCount( "hmissile" ) > 0 || toggle.IsOn == false ) {
             if( toggle.IsOn == true ) {
                 Equipment = GAME_ITEM.H_MISSILE;
             } else {
@@ -516,7 +518,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
             return;
         }
 
-        if( Wallet.GetItemCount( "vmissile" ) > 0 ) {
+        if( Wallet.GetItemCount( "vmissile" ) > 0 || toggle.IsOn == false ) {
             if( toggle.IsOn == true ) {
                 Equipment = GAME_ITEM.V_MISSILE;
             } else {

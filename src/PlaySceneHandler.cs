@@ -47,7 +47,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		Scene.ShowOverlay("PlayOverlay", level);
 		GM.StartGame(level);
 		Scene.SendMessage<PlayOverlayHandler>("UpdateMaskPositionAndSize", BoardOffset());
-		Scene.ShowPopup("RibbonPopup", new RibbonInfo { type = RibbonType.MISSION, level = level });
+		// The board waits, clock included, while the goals ribbon is up.
+		GM.Pause();
+		Scene.ShowPopup("RibbonPopup", new RibbonInfo { type = RibbonType.MISSION, level = level }, r => GM.Resume());
 		BMSoundHelper.PlayBGM(level.Type == LEVEL_TYPE.ICE ? "play_bgm2" : "play_bgm");
 	}
 

@@ -70,8 +70,7 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 		SetCurrentLevel();
 		MakeThemeItems();
 		ShowUpdatePopup(()=>{
-			// The marker is moved only from inside these popup callbacks, so it moves after the
-			// popups close.
+			// The marker moves after the popups offered here close.
 			if(JPMAlarm.IsExpiredSevenDaysDailyReward()){
 				if (Director.IsAvailableDailySpin ()) {
 					PopupQueue.Show ("DailySpinPopup", string.Empty, (result) => {
@@ -79,6 +78,7 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 						ScrollMoveToCharacter ();
 					});
 				}
+				else { MoveCharacter (moveType); ScrollMoveToCharacter (); }
 			}
 			else{
 				Day7Reward(()=>{

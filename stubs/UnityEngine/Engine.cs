@@ -103,9 +103,18 @@ namespace UnityEngine
 			}
 		}
 
-		// Drops every object (no OnDisable/OnDestroy), the Resources registry, scenes, timers, keys; Time back to 0.
+		// Drops every object (OnDisable as Unity calls it at the end of play, no OnDestroy), the Resources
+		// registry, scenes, timers, keys; Time back to 0.
 		public static void Reset()
 		{
+			foreach (MonoBehaviour b in behaviours.ToArray())
+			{
+				if (b.onEnabled && !b.destroyed)
+				{
+					b.onEnabled = false;
+					CallHook(b, "OnDisable");
+				}
+			}
 			foreach (GameObject go in objects)
 			{
 				go.destroyed = true;

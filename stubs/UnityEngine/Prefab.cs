@@ -7,8 +7,9 @@ namespace UnityEngine
 	public static class Prefab
 	{
 		// An inactive root (so no Awake runs before it is wired) holding a T whose unassigned public
-		// fields of engine object types get new children; arrays get arrayLength of them, and the
-		// game's own components among them are wired in turn.
+		// or serialized fields of engine object types get new children (each with a collider, a
+		// plain object also with a sprite renderer); arrays get arrayLength of them, and the game's
+		// own components among them are wired in turn.
 		public static T Build<T>(string name, int arrayLength = 4) where T : Component
 		{
 			var go = new GameObject(name);
@@ -20,9 +21,13 @@ namespace UnityEngine
 
 		public static void Wire(Component component, int arrayLength, int depth)
 		{
-			foreach (var field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			foreach (var field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 			{
 				var type = field.FieldType;
+				if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false))
+				{
+					continue;
+				}
 				if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
 				{
 					var old = field.GetValue(component) as Array;
@@ -52,8 +57,10 @@ namespace UnityEngine
 			}
 			var go = new GameObject(name);
 			go.transform.SetParent(parent, false);
+			go.AddComponent<BoxCollider>();
 			if (type == typeof(GameObject))
 			{
+				go.AddComponent<SpriteRenderer>();
 				return go;
 			}
 			if (type == typeof(Transform))

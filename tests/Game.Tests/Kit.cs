@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using PriveLio;
 using PriveLio.Store;
 using UnityEngine;
@@ -14,11 +13,11 @@ static class Kit
 		Scene.Reset();
 		PlayerPrefs.DeleteAll();
 		BMSoundHelper.StopBGM(0f, false, 0f);
-		foreach (FieldInfo field in typeof(JMFRelay).GetFields(BindingFlags.Public | BindingFlags.Static))
-		{
-			field.SetValue(null, null);
-		}
+		JMFRelay.Reset();
+		Wallet.itemChangedCallback = null;
+		GameManager.OnEnableFrogJump = null;
 		UncleBill.AnswerPaid = false;
+		UncleBill.AnswerRestored = null;
 		UncleBill.AskedPriceIds.Clear();
 		PriveLio.Share.AnswerShared = false;
 		PriveLio.Share.Posted.Clear();
