@@ -5,6 +5,14 @@ static class PlayKit
 {
 	public static GameManager Start(Data.Level level)
 	{
+		Register();
+		Scene.ChangeTo("PlayScene", level);
+		Engine.Run(3f);
+		return JMFUtils.GM;
+	}
+
+	public static void Register()
+	{
 		var scene = Kit.Register<PlaySceneHandler>("PlayScene");
 		new GameObject("Camera").AddComponent<Camera>().transform.SetParent(scene.transform, false);
 		var overlay = Kit.Register<PlayOverlayHandler>("PlayOverlay");
@@ -20,8 +28,5 @@ static class PlayKit
 		Kit.Register<FailPopupHandler>("FailPopup");
 		Kit.Register<PausePopupHandler>("PausePopup");
 		Kit.Register<WordEffect>("WordEffect");
-		Scene.ChangeTo("PlayScene", level);
-		Engine.Run(3f);
-		return JMFUtils.GM;
 	}
 }

@@ -105,19 +105,7 @@ public class ResultPopupTests
 		Kit.Register<MainSceneHandler>("MainScene");
 		new GameObject("Director").AddComponent<Director>();
 		Engine.Frame();
-		Kit.Register<PlaySceneHandler>("PlayScene");
-		var overlay = Kit.Register<PlayOverlayHandler>("PlayOverlay");
-		Array.ForEach(overlay.itemButtons, b => b.gameObject.AddComponent<BoxCollider>());
-		foreach (GameObject slot in overlay.multiMission.multiTargets)
-		{
-			new GameObject("Icon").AddComponent<tk2dSprite>().transform.SetParent(slot.transform, false);
-			new GameObject("Count").AddComponent<tk2dTextMesh>().transform.SetParent(slot.transform, false);
-			new GameObject("CompleteIcon").transform.SetParent(slot.transform, false);
-		}
-		Kit.Register<RibbonPopupHandler>("RibbonPopup");
-		Kit.Register<ContinuePopupHandler>("ContinuePopup");
-		Kit.Register<FailPopupHandler>("FailPopup");
-		Kit.Register<PausePopupHandler>("PausePopup");
+		PlayKit.Register();
 		Kit.Register<StorePopupHandler>("StorePopup").bankItems = new List<GameObject>();
 	}
 

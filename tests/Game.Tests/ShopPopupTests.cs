@@ -44,9 +44,8 @@ public class ShopPopupTests
 		Kit.Click(popup, "OnClickClose");
 		Assert.Equal(READY_RESULT.CLOSE, closed());
 
-		// The next game (as the play scene starts it) begins with the chosen boosters on the board.
-		var game = new GameObject("GameManager").AddComponent<GameManager>();
-		game.StartGame(level);
+		// The next game begins with the chosen boosters on the board.
+		var game = PlayKit.Start(level);
 		var pieces = game.Boards.Select(b => b.PD).ToList();
 		Assert.Equal(new[] { 1, 0, 1 }, new[] { pieces.Count(p => p is LinePiece), pieces.Count(p => p is BombPiece), pieces.Count(p => p is RainbowPiece) });
 	}
