@@ -61,12 +61,6 @@ public class GameManager : MonoBehaviour
 		get { return 0; }
 	}
 
-	// The cell tapped first, waiting for a neighbour to swap with.
-	public Board Selected
-	{
-		get { return selected; }
-	}
-
 	// True while a swap resolves or the board is not settled; taps are ignored meanwhile.
 	public bool IsBusy
 	{
@@ -287,11 +281,6 @@ public class GameManager : MonoBehaviour
 	public int RemainJewel(int color)
 	{
 		return jewelRemain[color];
-	}
-
-	public int RemainSpecialJewel(SJ_COMBINE_TYPE type)
-	{
-		return specialRemain[(int)type];
 	}
 
 	public bool GoalsMet()

@@ -241,10 +241,5 @@ namespace UnityEngine.SceneManagement
 		{
 			Application.LoadLevel(sceneName);
 		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return Application.LoadLevelAsync(sceneName);
-		}
 	}
 }

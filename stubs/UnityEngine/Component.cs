@@ -92,11 +92,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return enabledField && go.activeInHierarchy; }
-		}
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -218,11 +213,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName = null)
 		{
 			Engine.invokes.RemoveAll(i => (object)i.owner == this && (methodName == null || i.method == methodName));
-		}
-
-		public bool IsInvoking(string methodName = null)
-		{
-			return Engine.invokes.Exists(i => (object)i.owner == this && (methodName == null || i.method == methodName));
 		}
 	}
 }

@@ -24,11 +24,6 @@ namespace UnityEngine
 			get { return parentField == null ? this : parentField.root; }
 		}
 
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
 		public Vector3 position
 		{
 			get { return parentField == null ? localPosition : parentField.TransformPoint(localPosition); }
@@ -117,11 +112,6 @@ namespace UnityEngine
 				}
 			}
 			return t;
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
 		}
 
 		public IEnumerator GetEnumerator()

@@ -53,16 +53,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	private bool playing;
 	private float clipTime;
 
-	public bool Playing
-	{
-		get { return playing; }
-	}
-
-	public tk2dSpriteAnimationClip CurrentClip
-	{
-		get { return currentClip; }
-	}
-
 	public tk2dSpriteAnimationClip DefaultClip
 	{
 		get
