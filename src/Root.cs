@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -115,12 +114,6 @@ namespace Data
 			{
 				currentTheme = themes[0];
 			}
-		}
-
-		[OnDeserialized]
-		private void OnDeserialized(StreamingContext context)
-		{
-			Initialize();
 		}
 
 		internal static void Save(string key, object record)

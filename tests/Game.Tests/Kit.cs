@@ -25,9 +25,16 @@ static class Kit
 		DWATTHelper.Events.Clear();
 		Context.UncleBill = new UncleBill();
 		Context.BADManager = new BADManager();
+		Reload();
+		UnityEngine.Random.InitState(7);
+	}
+
+	// The data and records read again, as the program loads them.
+	public static Data.Root Reload()
+	{
 		DataContainer<Data.Root>.Reload();
 		DataContainer<Data.Root>.Data.Initialize();
-		UnityEngine.Random.InitState(7);
+		return DataContainer<Data.Root>.Data;
 	}
 
 	public static Data.Root Root

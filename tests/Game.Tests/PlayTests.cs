@@ -137,8 +137,7 @@ public class PlayTests
 		Engine.Run(9f);
 		var clear = Kit.Live<ClearPopupHandler>();
 		Assert.Equal("260", clear.scoreText.text);
-		DataContainer<Root>.Reload();
-		Kit.Root.Initialize();
+		Kit.Reload();
 		Level.Record record = Kit.Root.themes[0].levels[0].record;
 		Assert.Equal((true, 260, 2), (record.Cleared, record.Score, record.Grade));
 		Assert.True(Kit.Root.themes[0].levels[1].Opened);

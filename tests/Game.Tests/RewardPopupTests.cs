@@ -125,7 +125,7 @@ public class RewardPopupTests
 		Assert.Equal(100, Wallet.GetItemCount("coin"));
 		Kit.Click(Kit.Live<EpisodeClearPopupHandler>(), "OnClickOK");
 		Assert.Null(result());
-		DataContainer<Data.Root>.Reload();
+		Kit.Reload();
 		Assert.True(Kit.Root.themes[0].episodes[1].record.GainedReward);
 	}
 
@@ -150,7 +150,7 @@ public class RewardPopupTests
 		Kit.Click(p, "OnClickUnlock");
 		Assert.Equal(true, result());
 		Assert.Equal(50, Wallet.GetItemCount("coin"));
-		DataContainer<Data.Root>.Reload();
+		Kit.Reload();
 		Assert.True(Kit.Root.themes[0].episodes[1].record.IsOpened);
 	}
 
@@ -174,7 +174,7 @@ public class RewardPopupTests
 		Kit.Click(Kit.Live<RatePopupHandler>(), "OnClickRate");
 		Assert.Null(rated());
 		Assert.Equal(stores + 1, UncleBill.OpenStoreCount);
-		DataContainer<Data.Root>.Reload();
+		Kit.Reload();
 		Assert.True(Kit.Root.gameData.record.Rated);
 	}
 

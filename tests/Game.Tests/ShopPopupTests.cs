@@ -280,7 +280,7 @@ public class ShopPopupTests
 
 	static Data.Root.GameData.Record Saved()
 	{
-		DataContainer<Data.Root>.Reload();
+		Kit.Reload();
 		return Kit.Root.gameData.record;
 	}
 }
