@@ -36,15 +36,12 @@ public static class BMSoundHelper
 		get { return currentBGM; }
 	}
 
-	public static string LastSFX { get; private set; }
-
 	public static void Play(string name, bool loop = false, float volume = 1f)
 	{
 		if (!EnableSFX)
 		{
 			return;
 		}
-		LastSFX = name;
 		Debug.Log("SFX " + name);
 	}
 

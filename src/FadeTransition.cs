@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-// Fades out over half the duration, swaps (onMid), fades in over the other half (onEnd).
+// Nothing is drawn: waits half the duration, swaps (onMid), waits the other half (onEnd).
 public class FadeTransition : ITransition
 {
 	public IEnumerator ShowTransitionEffect(float duration, Action onMid, Action onEnd)

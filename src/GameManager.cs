@@ -99,7 +99,7 @@ public class GameManager : MonoBehaviour
 				return;
 			}
 			yetiHealth = value;
-			Raise(JMFRelay.OnChangeYetiHealth, value);
+			JMFRelay.OnChangeYetiHealth?.Invoke(value);
 			if (value <= 0 && State == JMF_GAMESTATE.PLAY)
 			{
 				dirty = true;
@@ -190,7 +190,7 @@ public class GameManager : MonoBehaviour
 		Fill();
 		Equip();
 		State = JMF_GAMESTATE.READY;
-		Raise(JMFRelay.OnGameReady);
+		JMFRelay.OnGameReady?.Invoke();
 		State = JMF_GAMESTATE.PLAY;
 	}
 
@@ -251,7 +251,7 @@ public class GameManager : MonoBehaviour
 	{
 		SpiralSnowCollectCount++;
 		int remain = Mathf.Max(0, CurrentLevel.spiralSnowCollectGoal - SpiralSnowCollectCount);
-		Fly(gp, "SpiralSnow", -1, () => Raise(JMFRelay.OnChangeRemainSpiralSnow, remain));
+		Fly(gp, "SpiralSnow", -1, () => JMFRelay.OnChangeRemainSpiralSnow?.Invoke(remain));
 	}
 
 	// A destroyed jewel of a wanted colour counts down and flies to its goal slot.
@@ -263,7 +263,7 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 		int remain = --jewelRemain[c];
-		Fly(gp, "Jewel", c, () => Raise(JMFRelay.OnCollectJewel, c, remain));
+		Fly(gp, "Jewel", c, () => JMFRelay.OnCollectJewel?.Invoke(c, remain));
 	}
 
 	void CollectSpecial(GamePiece gp, SJ_COMBINE_TYPE type)
@@ -274,52 +274,21 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 		int remain = --specialRemain[i];
-		Fly(gp, "SpecialJewel", i, () => Raise(JMFRelay.OnCollectSpecialJewel, type, remain));
+		Fly(gp, "SpecialJewel", i, () => JMFRelay.OnCollectSpecialJewel?.Invoke(type, remain));
 	}
 
-	// Jewels of each colour, special jewels of each SJ_COMBINE_TYPE still wanted.
-	public int RemainJewel(int color)
-	{
-		return jewelRemain[color];
-	}
-
+	// Every goal of the level, and the first score to reach.
 	public bool GoalsMet()
 	{
 		Level level = CurrentLevel;
-		bool any = false;
-		if (level.isGetTypesGame)
+		if ((level.isGetTypesGame && Array.Exists(jewelRemain, r => r > 0))
+			|| (level.isSpecialJewelGame && Array.Exists(specialRemain, r => r > 0))
+			|| (level.isClearSpiralSnowGame && SpiralSnowCollectCount < level.spiralSnowCollectGoal)
+			|| (level.isYetiGame && yetiHealth > 0))
 		{
-			any = true;
-			if (Array.Exists(jewelRemain, r => r > 0))
-			{
-				return false;
-			}
+			return false;
 		}
-		if (level.isSpecialJewelGame)
-		{
-			any = true;
-			if (Array.Exists(specialRemain, r => r > 0))
-			{
-				return false;
-			}
-		}
-		if (level.isClearSpiralSnowGame)
-		{
-			any = true;
-			if (SpiralSnowCollectCount < level.spiralSnowCollectGoal)
-			{
-				return false;
-			}
-		}
-		if (level.isYetiGame)
-		{
-			any = true;
-			if (yetiHealth > 0)
-			{
-				return false;
-			}
-		}
-		return any || level.scoreToReach == null || Score >= level.scoreToReach[0];
+		return level.scoreToReach == null || Score >= level.scoreToReach[0];
 	}
 
 	bool OutOfTurns()
@@ -334,7 +303,7 @@ public class GameManager : MonoBehaviour
 	IEnumerator CoWin()
 	{
 		State = JMF_GAMESTATE.BONUS;
-		Raise(JMFRelay.OnStartBonus);
+		JMFRelay.OnStartBonus?.Invoke();
 		yield return new WaitForSeconds(0.5f);
 		while (Moves > 0 && !CurrentLevel.isTimerGame)
 		{
@@ -343,13 +312,13 @@ public class GameManager : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 		State = JMF_GAMESTATE.GAMEOVER;
-		RaiseGameOver(true, Mathf.Max(1, Grade), Score);
+		JMFRelay.OnGameOver?.Invoke(true, Grade, Score);
 	}
 
 	void Lose()
 	{
 		State = JMF_GAMESTATE.GAMEOVER;
-		RaiseGameOver(false, 0, Score);
+		JMFRelay.OnGameOver?.Invoke(false, 0, Score);
 	}
 	#endregion
 
@@ -627,7 +596,7 @@ public class GameManager : MonoBehaviour
 		}
 		if (State == JMF_GAMESTATE.PLAY && !resolving && (dirty || !Settled() || OutOfTurns()))
 		{
-			StartCoroutine(CoResolve(false));
+			StartCoroutine(CoResolve());
 		}
 	}
 	#endregion
@@ -645,10 +614,10 @@ public class GameManager : MonoBehaviour
 		}
 		PlayOverlayHandler ui = Overlay;
 		GAME_ITEM equip = ui != null ? ui.equipment : GAME_ITEM.NONE;
-		Raise(JMFRelay.OnClickPanel, pt);
+		JMFRelay.OnClickPanel?.Invoke(pt);
 		if (b.Piece != null)
 		{
-			Raise(JMFRelay.OnClickPiece, pt);
+			JMFRelay.OnClickPiece?.Invoke(pt);
 		}
 		if ((equip != GAME_ITEM.NONE && equip != GAME_ITEM.SWAP) || !Swappable(b))
 		{
@@ -663,13 +632,6 @@ public class GameManager : MonoBehaviour
 		Board a = selected;
 		selected = null;
 		StartCoroutine(CoSwap(a, b, equip == GAME_ITEM.SWAP));
-	}
-
-	// Two taps: a then its neighbour b.
-	public void Swap(Point a, Point b)
-	{
-		ClickPanel(a);
-		ClickPanel(b);
 	}
 
 	// A swap of neighbours that makes a line (or sets off special pieces), if the board has one.
@@ -752,7 +714,7 @@ public class GameManager : MonoBehaviour
 			{
 				Moves--;
 			}
-			Raise(JMFRelay.OnPlayerMove);
+			JMFRelay.OnPlayerMove?.Invoke();
 		}
 		swapA = a;
 		swapB = b;
@@ -760,7 +722,7 @@ public class GameManager : MonoBehaviour
 		{
 			SetOff(a, b);
 		}
-		yield return StartCoroutine(CoResolve(!free));
+		yield return StartCoroutine(CoResolve());
 	}
 
 	// A rainbow swapped clears the other piece's colour; two specials swapped count as their
@@ -819,7 +781,7 @@ public class GameManager : MonoBehaviour
 	// Lines go, pieces fall and refill, again while new lines form (each round one combo); then
 	// OnFinishCombo, OnBoardStable, a shuffle when no swap is left, and the end of the game when
 	// the goals are met or the moves (time) are out.
-	IEnumerator CoResolve(bool byMove)
+	IEnumerator CoResolve()
 	{
 		resolving = true;
 		combo = 0;
@@ -836,14 +798,14 @@ public class GameManager : MonoBehaviour
 			}
 			yield return new WaitForSeconds(MATCH_TIME);
 		}
-		Raise(JMFRelay.OnFinishCombo, combo);
-		Raise(JMFRelay.OnBoardStable);
+		JMFRelay.OnFinishCombo?.Invoke(combo);
+		JMFRelay.OnBoardStable?.Invoke();
 		combo = 0;
 		swapA = swapB = null;
 		if (!HasMove())
 		{
 			Shuffle();
-			Raise(JMFRelay.OnShuffle);
+			JMFRelay.OnShuffle?.Invoke();
 		}
 		while (State == JMF_GAMESTATE.PAUSE)
 		{
@@ -988,7 +950,7 @@ public class GameManager : MonoBehaviour
 		return true;
 	}
 
-	// Destroys the piece at b: its score (times the combo), its goals, its effect.
+	// Destroys the piece at b: its score, its goals, its effect.
 	public void HitBoard(Board b, bool byMatch)
 	{
 		if (b == null || b.Piece == null || b.Piece.Destroyed || State == JMF_GAMESTATE.NONE)
@@ -998,7 +960,7 @@ public class GameManager : MonoBehaviour
 		GamePiece gp = b.Piece;
 		gp.Destroyed = true;
 		dirty = true;
-		Score += gp.PD.Destroy(gp, byMatch) * Mathf.Max(1, combo);
+		Score += gp.PD.Destroy(gp, byMatch);
 		if (gp.PD.IsSpecial && !gp.Counted)
 		{
 			CollectSpecial(gp, gp.PD is LinePiece ? SJ_COMBINE_TYPE.L : gp.PD is BombPiece ? SJ_COMBINE_TYPE.B : SJ_COMBINE_TYPE.R);
@@ -1044,17 +1006,12 @@ public class GameManager : MonoBehaviour
 		List<GamePiece> pieces = cells.ConvertAll(b => b.Piece);
 		for (int tries = 0; tries < 100; tries++)
 		{
-			for (int i = pieces.Count - 1; i > 0; i--)
+			int next = 0;
+			BMTool.ExecuteForEachRandomIndex(0, pieces.Count - 1, i =>
 			{
-				int j = UnityEngine.Random.Range(0, i + 1);
-				GamePiece p = pieces[i];
-				pieces[i] = pieces[j];
-				pieces[j] = p;
-			}
-			for (int i = 0; i < cells.Count; i++)
-			{
-				Place(pieces[i], cells[i]);
-			}
+				Place(pieces[i], cells[next++]);
+				return true;
+			});
 			if (!all.Exists(MatchAt) && HasMove())
 			{
 				return;
@@ -1099,15 +1056,7 @@ public class GameManager : MonoBehaviour
 		go.transform.parent = root.transform;
 		go.transform.position = gp.Position;
 		go.SetActive(true);
-		try
-		{
-			ui.AnimateGainMissionItem(new object[] { go, kind, index }, done);
-		}
-		catch (Exception e)
-		{
-			Debug.LogError(e.ToString());
-			done();
-		}
+		ui.AnimateGainMissionItem(new object[] { go, kind, index }, done);
 	}
 
 	// A pooled effect, or null when no prefab of that name is registered.
@@ -1124,52 +1073,6 @@ public class GameManager : MonoBehaviour
 			Array.Copy(values, copy, Mathf.Min(length, values.Length));
 		}
 		return copy;
-	}
-
-	// The relay's listeners are called one by one; one that throws is logged and the rest still run.
-	static void Raise(Action a)
-	{
-		foreach (Delegate d in a != null ? a.GetInvocationList() : new Delegate[0])
-		{
-			Call(() => ((Action)d)());
-		}
-	}
-
-	static void Raise<T>(Action<T> a, T v)
-	{
-		foreach (Delegate d in a != null ? a.GetInvocationList() : new Delegate[0])
-		{
-			Call(() => ((Action<T>)d)(v));
-		}
-	}
-
-	static void Raise<T, U>(Action<T, U> a, T v, U w)
-	{
-		foreach (Delegate d in a != null ? a.GetInvocationList() : new Delegate[0])
-		{
-			Call(() => ((Action<T, U>)d)(v, w));
-		}
-	}
-
-	static void RaiseGameOver(bool isWin, int grade, int score)
-	{
-		Func<bool, int, int, int> f = JMFRelay.OnGameOver;
-		foreach (Delegate d in f != null ? f.GetInvocationList() : new Delegate[0])
-		{
-			Call(() => ((Func<bool, int, int, int>)d)(isWin, grade, score));
-		}
-	}
-
-	static void Call(Action call)
-	{
-		try
-		{
-			call();
-		}
-		catch (Exception e)
-		{
-			Debug.LogError(e.ToString());
-		}
 	}
 	#endregion
 }

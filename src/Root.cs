@@ -78,7 +78,7 @@ namespace Data
 
 		/// <summary>
 		/// Links themes, episodes and levels (indices, baseIndex, Next, parents) and loads the
-		/// records. The first theme, and a theme whose first level is opened, count as opened.
+		/// records. The first theme is always opened.
 		/// </summary>
 		public void Initialize()
 		{
@@ -107,7 +107,7 @@ namespace Data
 				theme.levels = levels.ToArray();
 				baseIndex += levels.Count;
 				theme.record = Load<Theme.Record>(theme.Key);
-				theme.record.IsOpened |= (t == 0 || theme.levels[0].Opened);
+				theme.record.IsOpened |= t == 0;
 			}
 			gameData.record = Load<GameData.Record>("GameData");
 			if (currentTheme == null)

@@ -9,7 +9,6 @@ public class ShopItem
 
 	public string id;
 	public string priceId;
-	public string price;
 	public bool consumable;
 	public Package[] rewards;
 

@@ -28,7 +28,7 @@ namespace UnityEngine
 							if (p.Length == 3)
 							{
 								string v = Regex.Unescape(p[2]);
-								prefs[Regex.Unescape(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+								prefs[Regex.Unescape(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 							}
 						}
 					}
@@ -43,12 +43,6 @@ namespace UnityEngine
 			return Prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			object v;
-			return Prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
 		public static string GetString(string key, string defaultValue = "")
 		{
 			object v;
@@ -56,11 +50,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value)
-		{
-			Prefs[key] = value;
-		}
-
-		public static void SetFloat(string key, float value)
 		{
 			Prefs[key] = value;
 		}
@@ -95,8 +84,8 @@ namespace UnityEngine
 			var lines = new List<string>();
 			foreach (var kv in Prefs)
 			{
-				string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string kind = kv.Value is int ? "i" : "s";
+				string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				lines.Add(kind + "\t" + Regex.Escape(kv.Key) + "\t" + Regex.Escape(v));
 			}
 			File.WriteAllLines(file, lines);
@@ -163,28 +152,10 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
-		// The last URL given to OpenURL (nothing is opened).
-		public static string OpenedURL { get; private set; }
-
 		// Host call: the action builds the scene's objects when the scene is loaded.
 		public static void RegisterScene(string name, Action build)
 		{
 			scenes[name] = build;
-		}
-
-		// Outside a frame the scene is loaded at once; inside a frame at the start of the next one.
-		public static void LoadLevel(string name)
-		{
-			AsyncOperation op = LoadLevelAsync(name);
-			if (op != null && !Engine.inFrame)
-			{
-				Engine.loads.Remove(op);
-				Build(name);
-			}
-			else if (op != null)
-			{
-				op.progress = 0.9f;
-			}
 		}
 
 		public static AsyncOperation LoadLevelAsync(string name)
@@ -201,7 +172,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			OpenedURL = url;
 			Console.WriteLine("OpenURL: " + url);
 		}
 
@@ -228,18 +198,14 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			scenes.Clear();
-			OpenedURL = null;
 		}
 	}
 }
 
 namespace UnityEngine.SceneManagement
 {
+	// Two first-commit files import this namespace and use nothing of it.
 	public static class SceneManager
 	{
-		public static void LoadScene(string sceneName)
-		{
-			Application.LoadLevel(sceneName);
-		}
 	}
 }

@@ -399,11 +399,10 @@ namespace UnityEngine
 		}
 	}
 
-	// Scene loading: progress climbs to 0.9 over three frames, then the scene is built (when allowed) and isDone.
+	// Scene loading: progress climbs to 0.9 over three frames, then the scene is built and isDone.
 	public class AsyncOperation : YieldInstruction
 	{
 		readonly string scene;
-		public bool allowSceneActivation = true;
 
 		internal AsyncOperation(string scene)
 		{
@@ -420,7 +419,7 @@ namespace UnityEngine
 			{
 				progress = Math.Min(0.9f, progress + 0.3f);
 			}
-			else if (allowSceneActivation)
+			else
 			{
 				Application.Build(scene);
 				progress = 1f;

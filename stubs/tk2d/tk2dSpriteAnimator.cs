@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class tk2dSpriteAnimationFrame
 {
-	public int spriteId;
 }
 
 public class tk2dSpriteAnimationClip

@@ -83,7 +83,7 @@ public class PlayItemTests
 		var a = gm[0, 0].Piece;
 		var b = gm[1, 0].Piece;
 		Kit.Toggle(new GameObject("Swap").AddComponent<tk2dUIToggleButton>(), ov, "OnClickSwapJewel");
-		gm.Swap(new Point(0, 0), new Point(1, 0));
+		PlayKit.Swap(new Point(0, 0), new Point(1, 0));
 		Engine.Run(3f);
 		Assert.Same(b, gm[0, 0].Piece);
 		Assert.Same(a, gm[1, 0].Piece);

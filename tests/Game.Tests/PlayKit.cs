@@ -11,6 +11,13 @@ static class PlayKit
 		return JMFUtils.GM;
 	}
 
+	// A tap on a cell, then on its neighbour.
+	public static void Swap(Point a, Point b)
+	{
+		JMFUtils.GM.ClickPanel(a);
+		JMFUtils.GM.ClickPanel(b);
+	}
+
 	public static void Register()
 	{
 		var scene = Kit.Register<PlaySceneHandler>("PlayScene");

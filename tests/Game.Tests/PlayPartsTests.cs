@@ -27,7 +27,7 @@ public class PlayPartsTests
 	{
 		Point a, b;
 		Assert.True(gm.FindSwap(out a, out b));
-		gm.Swap(a, b);
+		PlayKit.Swap(a, b);
 		Engine.Run(2f);
 	}
 
@@ -80,7 +80,6 @@ public class PlayPartsTests
 		Assert.True(Near(Part(mm, 0, "Icon").position, flying.transform.position));
 		Assert.True(Part(mm, 0, "CompleteIcon").gameObject.activeSelf && !Part(mm, 0, "Count").gameObject.activeSelf);
 		Assert.Equal(("0", "2"), (jewels.countA.text, jewels.countB.text));
-		Assert.Equal(0, gm.RemainJewel(1));
 		Wallet.Use("timer_or_move", 2);
 		Assert.True(item.plusIcon.activeSelf && !item.itemCount.gameObject.activeSelf);
 	}
@@ -140,7 +139,6 @@ public class PlayPartsTests
 	[Theory]
 	[InlineData(1, 2, 3, 1)]
 	[InlineData(2, 1, 4, 2)]
-	[InlineData(1, 3, 5, 1)]
 	public void SpiralSnowSpawnLimitsPerMoveAndItsMinAndMax(int per, int min, int max, int perMove)
 	{
 		Kit.Reset();

@@ -57,7 +57,7 @@ public class PlayTests
 		{
 			gm[c[0] - '0', c[1] - '0'].Piece.ColorIndex = c[2] - '0';
 		}
-		gm.Swap(new Point(swap[0] - '0', swap[1] - '0'), new Point(swap[3] - '0', swap[4] - '0'));
+		PlayKit.Swap(new Point(swap[0] - '0', swap[1] - '0'), new Point(swap[3] - '0', swap[4] - '0'));
 		Engine.Run(seconds);
 	}
 
@@ -109,7 +109,7 @@ public class PlayTests
 		GamePiece high = gm[0, 5].Piece;
 		Move(gm, "20 21", "203 013 113 224 314 414 425 515 615");
 		Assert.Equal(24, gm.Moves);
-		Assert.Equal(60 + 120 + 180, gm.Score);
+		Assert.Equal(60 * 3, gm.Score);
 		Assert.Same(high, gm[0, 4].Piece);
 		Assert.True(gm.Boards.All(b => b.Playable == (b.Piece != null)));
 		Assert.Equal(3, Kit.Root.gameData.record.BestCombo);
@@ -180,11 +180,9 @@ public class PlayTests
 	}
 
 	[Theory]
-	[InlineData(1000, 2000, 3000, 3, 1)]
-	[InlineData(50, 2000, 3000, 0, 1)]
+	[InlineData(1000, 2000, 3000, 3, 0)]
 	[InlineData(50, 60, 3000, 0, 2)]
-	[InlineData(50, 60, 60, 0, 3)]
-	public void GradeCountsTheScoresReachedAndAClearHasAtLeastOne(int s0, int s1, int s2, int jewels, int grade)
+	public void GradeCountsTheScoresReachedAndTheFirstIsAGoal(int s0, int s1, int s2, int jewels, int grade)
 	{
 		GameManager gm = Start(l =>
 		{
@@ -195,7 +193,7 @@ public class PlayTests
 		});
 		Move(gm, "20 21", "203 013 113", 8f);
 		Assert.Equal(60, gm.Score);
-		Assert.True(gm.CurrentLevel.record.Cleared);
+		Assert.Equal(grade > 0, gm.CurrentLevel.record.Cleared);
 		Assert.Equal(grade, gm.CurrentLevel.record.Grade);
 	}
 

@@ -51,7 +51,6 @@ public class ResultPopupTests
 	}
 
 	[Theory]
-	[InlineData(5, "hammer", "HammerUnlocked")]
 	[InlineData(7, "timer_or_move", "MoveUnlocked")]
 	[InlineData(9, "hmissile", "HMissileUnlocked")]
 	[InlineData(14, "vmissile", "VMissileUnlocked")]

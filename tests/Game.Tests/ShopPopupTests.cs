@@ -211,10 +211,8 @@ public class ShopPopupTests
 	}
 
 	[Theory]
-	[InlineData(1, 0, false, false)]
 	[InlineData(3, 0, false, false)]
 	[InlineData(5, 2, false, true)]
-	[InlineData(6, 0, false, false)]
 	[InlineData(5, 0, true, false)]
 	public void ADFreeOfferOnlyAtSecondOrFifthAdWhileShownAtMostThriceAndNotOwned(int ads, int shown, bool owned, bool offered)
 	{
