@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 // A pooled particle effect: Play starts its particle systems and returns it to its pool after duration.
@@ -12,13 +11,7 @@ public class ParticlePlayer : BMRecycler
 		{
 			ps.Play();
 		}
-		StopAllCoroutines();
-		StartCoroutine(CoRecycle());
-	}
-
-	IEnumerator CoRecycle()
-	{
-		yield return new WaitForSeconds(duration);
-		Recycle();
+		CancelInvoke("Recycle");
+		Invoke("Recycle", duration);
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 // Pooled line and missile effects: each call shows the child of that name at pos, then the whole
@@ -43,13 +42,7 @@ public class SpecialEffect : BMRecycler
 		{
 			t.gameObject.SetActive(true);
 		}
-		StopAllCoroutines();
-		StartCoroutine(CoRecycle());
-	}
-
-	IEnumerator CoRecycle()
-	{
-		yield return new WaitForSeconds(duration);
-		Recycle();
+		CancelInvoke("Recycle");
+		Invoke("Recycle", duration);
 	}
 }
