@@ -133,7 +133,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		CLEAR_RESULT r = result is CLEAR_RESULT ? (CLEAR_RESULT)result : CLEAR_RESULT.CLOSE;
 		if (r == CLEAR_RESULT.NEXT_LEVEL)
 		{
-			Scene.ChangeTo("WorldScene2", "READY");
+			Scene.ChangeTo("WorldScene2", level.Next != null && level.Next.theme != level.theme ? "PORTAL" : "READY");
 		}
 		else if (r == CLEAR_RESULT.REPLAY)
 		{

@@ -191,6 +191,12 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		
 		for(int i=0; i<bankItems.Count; i++)
 		{
+			BankItem bankItem = bankItems[i].GetComponent<BankItem>();
+			if(bankItem != null)
+			{
+				bankItem.UpdateItem();
+			}
+			
 			if(bankItems[i].activeSelf)
 			{
 				itemCount++;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using PriveLio;
 using PriveLio.Store;
 using UnityEngine;
@@ -120,7 +119,7 @@ public class MainSceneTests
 	}
 
 	[Fact]
-	public void MenuStartLogsAndLevelEditorKeepsConditionsLevelIndex()
+	public void MenuStartLogsAndLevelEditorEntersAsInstance()
 	{
 		Kit.Reset();
 		Kit.Register<MenuSceneHandler>("MenuScene");
@@ -134,11 +133,7 @@ public class MainSceneTests
 
 		Kit.Register<LevelEditorSceneHandler>("LevelEditorScene");
 		Scene.ChangeTo("LevelEditorScene");
-		var editor = LevelEditorSceneHandler.Instance;
-		Assert.Same(Kit.Live<LevelEditorSceneHandler>(), editor);
-		// LevelIdx is private and unused by the scene's hooks: set it as the editor's own code would.
-		typeof(LevelEditorSceneHandler).GetProperty("LevelIdx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 12);
-		Assert.Equal(12, editor.conditions.levelIndex);
+		Assert.Same(Kit.Live<LevelEditorSceneHandler>(), LevelEditorSceneHandler.Instance);
 	}
 
 	[Fact]

@@ -115,10 +115,16 @@ public class ShopPopupTests
 		Assert.Equal(630, Wallet.GetItemCount("coin"));
 		Assert.True(Kit.Live<RewardPopupHandler>() != null);
 		Assert.True(Saved().Liked);
+		Assert.False(store.bankItems[5].activeSelf);
 		Share.AnswerShared = true;
 		Tap(store, "OnClickBankItem", store.bankItems[6]);
 		Assert.Equal("660", store.coin.text);
 		Assert.False(Director.EnableRewardOfShare());
+		Assert.False(store.bankItems[6].activeSelf);
+		Kit.Click(store, "OnClickClose");
+		Scene.ShowPopup("StorePopup");
+		Assert.False(store.bankItems[5].activeSelf || store.bankItems[6].activeSelf);
+		Assert.Equal(4 * 2.2f, store.scroll.ContentLength, 3);
 	}
 
 	[Fact]

@@ -214,9 +214,9 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void GateToOpenedThemeSwitchesMapWithFadeClosedGateRefuses()
+	public void GateToOpenedThemeSwitchesMapWithFadeClosedGateRefusesNextLevelCrossesThroughGate()
 	{
-		Setup(30, 1);
+		Setup(30, 2);
 		var map = Enter("NONE");
 		GameObject map1 = map.scrolls[1].transform.parent.gameObject, map0 = map.scrolls[0].transform.parent.gameObject;
 		Func<string, Transform> gate = n => map.scrolls[1].transform.Find("Contents/Gate/" + n);
@@ -236,6 +236,26 @@ public class WorldMapTests
 		Assert.False(map1.activeSelf);
 		Assert.True(map0.activeSelf);
 		Assert.Equal(Vector3.zero, map.themeRoot.transform.localPosition);
+
+		// NEXT LEVEL after theme 1's last level enters through the gate into theme 2.
+		Data.Level last = Kit.Root.themes[0].levels[29];
+		last.allowedMoves = 1;
+		last.scoreToReach = new[] { 1, 9998, 9999 };
+		Kit.Root.gameData.record.Rated = true;
+		GameManager gm = PlayKit.Start(last);
+		Point a, b;
+		gm.FindSwap(out a, out b);
+		PlayKit.Swap(a, b);
+		Engine.Run(12f);
+		Kit.Click(Kit.Live<ClearPopupHandler>(), "OnClickNext");
+		Assert.Same(map, Kit.Live<WorldScene2Handler>());
+		Engine.Run(5.5f);
+		Kit.Click(Kit.Live<EpisodeClearPopupHandler>(), "OnClickOK");
+		Assert.False(map1.activeSelf);
+		Engine.Run(5f);
+		Assert.True(map1.activeSelf);
+		Assert.False(map0.activeSelf);
+		Assert.Equal("LEVEL 31", Kit.Live<PlayReadyPopupHandler>().title.text);
 	}
 
 	[Fact]
