@@ -96,6 +96,7 @@ public class BoosterItem : MonoBehaviour
 			// twice.
 			button.GetComponent<tk2dUIItem>().OnDownUIItem += OnClickButton;
 
+			countText.gameObject.SetActive(false);
 			plus.gameObject.SetActive(true);
 			countBG.gameObject.SetActive(false);
 		}

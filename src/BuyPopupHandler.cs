@@ -22,7 +22,7 @@ public class BuyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	/// a mismatch shows the wrong text or price, or throws.
 	/// </summary>
 	private static readonly string[] ITEM_SPRITE_NAME = new string[] { "buy_item_time", "item_move", "h_orange", "bomb_red", "rainbow", "item_hammer", "bomb_red", "buy_item_change", "item_missle_horizontal", "item_missle_vertical" };
-	private static readonly string[] TITLE = new string[] { "Add 5 moves", "Add 5 moves", "Lined Fruit", "Wrapped Fruit", "Star Fruit", "Fork", "Rotor", "Rotor", "Red Rotor", "Blue Rotor" };
+	private static readonly string[] TITLE = new string[] { "Add 15 seconds", "Add 5 moves", "Lined Fruit", "Wrapped Fruit", "Star Fruit", "Fork", "Rotor", "Rotor", "Red Rotor", "Blue Rotor" };
 	private static readonly string[] DESCRIPTION = new string[]
     {
         "ADD AN EXTRA 15 SECONDS NOW!",

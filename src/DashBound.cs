@@ -18,7 +18,7 @@ public class DashBound : MonoBehaviour
 		float b = blockScale * border * 0.01f;
 		float r = blockScale * round * 0.01f;
 		float width = blockScale * lineWidth * 0.01f;
-		float scale = 3f;
+		float scale = lineUVScale;
 		
 		// The previous generated mesh is destroyed before a new one is built, so repeated calls do
 		// not pile up meshes.
@@ -38,7 +38,7 @@ public class DashBound : MonoBehaviour
 		// 7 give 0.14.
 		float r = rc.width * round * 0.01f;
 		float width = blockScale * lineWidth * 0.01f;
-		float scale = 3f;
+		float scale = lineUVScale;
 		
 		if (mesh != null) {
 			DestroyImmediate(mesh, true);

@@ -74,15 +74,15 @@ public class Day7RewardPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		}
 		else
 		{
-			// Whole days since REWARD_START pick today's slot; counts must have more entries than
-			// timeSpan.Days, or the index goes out of range after the seventh day.
+			// Whole days since REWARD_START pick today's slot; from the seventh day on there is no
+			// slot for today and every slot is past.
 			TimeSpan timeSpan = DateTime.Now - Convert.ToDateTime(startTime);
 			for (int i = 0; i < counts.Length; i++)
 			{
 				counts[i].SetActive(false);
 			}
 
-			for (int i = 0; i < timeSpan.Days + 1; i++)
+			for (int i = 0; i < timeSpan.Days + 1 && i < counts.Length; i++)
 			{
 				// A day slot is granted only when it has no record yet and is today; earlier days
 				// with no record are marked FAIL for good, so a missed day is never paid later.

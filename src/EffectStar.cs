@@ -60,8 +60,8 @@ public class EffectStar : MonoBehaviour
 		float alpha = 0.0f;
 		while (tick > 0.0f) 
 		{
-			// This ramps up over the first 0.02 s, then alpha holds. For example, tick 0.09 gives
-			// alpha 0.5.
+			// This ramps up over the first 0.02 s, holds, then fades out over the last 0.02 s. For
+			// example, tick 0.09 gives alpha 0.5.
 			if (tick > TARGET_TICK - 0.02f) {
 				alpha = (TARGET_TICK - tick)/0.02f;
 				if (alpha > 1.0f) {
@@ -69,7 +69,7 @@ public class EffectStar : MonoBehaviour
 				}
 			}
 			else if (tick < 0.02f) {
-				alpha = (0.02f - tick)/0.02f;
+				alpha = tick/0.02f;
 				if (alpha > 1.0f) {
 					alpha = 1.0f;
 				}

@@ -194,6 +194,10 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		{
 			this.dataSetSprite.spriteName = "object_2_mushroom";
 		}
+		else if (DataContainer<Data.Root>.GetPostfix() == "C")
+		{
+			this.dataSetSprite.spriteName = "object_3_mushroom";
+		}
 	}
 
 	private void OnClickCheat()

@@ -188,9 +188,8 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
     }
 
     private void ResetToggleItem() {
-        // Sets the backing field directly, so the setter's per-button depth changes are not run
-        // here.
-        equipment = GAME_ITEM.NONE;
+        // Through the setter, so an equipped button goes back to z = 0.
+        Equipment = GAME_ITEM.NONE;
 
         hammerItem.IsOn = false;
         boomItem.IsOn = false;
@@ -763,7 +762,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
         // The label rises from 2 units below to 0.5 units above the winning condition label while
         // it fades to transparent over 2 seconds.
         winningConditionGainLabel.transform.localPosition = Vector3.down * 2f;
-        Vector3 upper = winningConditionLabel.transform.localPosition;
+        Vector3 upper = Vector3.zero;
         upper.y += 0.5f;
 
         float duration = 2f;

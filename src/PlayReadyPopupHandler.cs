@@ -72,6 +72,7 @@ public class PlayReadyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
 	public void OnLeavePopup()
 	{      
+        CancelInvoke("PlayWinkAnimation");
         if (animator.IsPlaying("Wink"))
         {
             animator.Stop();

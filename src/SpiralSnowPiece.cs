@@ -37,7 +37,7 @@ public class SpiralSnowPiece : PieceDefinition {
 	void OnPlayerMove() {
 		// Moves are counted only below the cap, so the wait for the next spawn pauses while the
 		// board is full.
-		if (SpiralSnow.TotalCount < JMFUtils.GM.CurrentLevel.maxSpiralSnowCount) {
+		if (SpiralSnow.TotalCount < Mathf.Max(1, JMFUtils.GM.CurrentLevel.maxSpiralSnowCount)) {
 			moveForSpiralSnow++;
 		}
 	}

@@ -20,7 +20,7 @@ public class UpdatePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	
 	public	void OnEnterPopup(System.Object param)
 	{
-		BMSoundHelper.Play("popdown");
+		BMSoundHelper.Play("popup");
 	}
 	
 	public	void OnLeavePopup()

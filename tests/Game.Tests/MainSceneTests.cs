@@ -114,7 +114,7 @@ public class MainSceneTests
 			Data.Level first = Kit.Root.themes[0].levels[0];
 			seen[i] = main.dataSelector.text + "," + main.dataSetSprite.spriteName + "," + first.scoreToReach[0] + "," + first.allowedMoves + "," + Kit.Root.themes[0].levels.Length;
 		}
-		Assert.Equal(new[] { "Data Set : B,object_2_mushroom,350,25,30", "Data Set : C,object_2_mushroom,300,23,32", "Data Set : A,object_1_mushroom,300,25,30" }, seen);
+		Assert.Equal(new[] { "Data Set : B,object_2_mushroom,350,25,30", "Data Set : C,object_3_mushroom,300,23,32", "Data Set : A,object_1_mushroom,300,25,30" }, seen);
 		Assert.Equal("A", PlayerPrefs.GetString("DataContainer.Postfix"));
 	}
 

@@ -134,25 +134,26 @@ public class PlayPartsTests
 	}
 
 	// Per move: none until movePerSpiralSnow moves have passed since the last spawn, then up to the
-	// minimum at once or spiralSnowSpawnCountPerMove, never above the maximum; none in a turn that
-	// destroyed one.
+	// minimum at once or spiralSnowSpawnCountPerMove, never above the maximum (at least one); none in
+	// a turn that destroyed one.
 	[Theory]
 	[InlineData(1, 2, 3, 1)]
 	[InlineData(2, 1, 4, 2)]
+	[InlineData(1, 0, 0, 1)]
 	public void SpiralSnowSpawnLimitsPerMoveAndItsMinAndMax(int per, int min, int max, int perMove)
 	{
 		Kit.Reset();
 		var gm = Start(Snowy(per, min, max, perMove));
-		int wait = 0;
+		int wait = 0, cap = Math.Max(1, max);
 		for (int i = 0; i < 10; i++)
 		{
 			int before = SpiralSnow.TotalCount, taken = gm.SpiralSnowCollectCount;
-			wait += before < max ? 1 : 0;
+			wait += before < cap ? 1 : 0;
 			Move(gm);
 			int spawned = SpiralSnow.TotalCount - before + gm.SpiralSnowCollectCount - taken;
-			int due = wait >= per ? Math.Min(max - before, Math.Max(perMove, min - before)) : 0;
+			int due = wait >= per ? Math.Min(cap - before, Math.Max(perMove, Math.Max(1, min) - before)) : 0;
 			Assert.InRange(spawned, taken == gm.SpiralSnowCollectCount ? due : 0, due);
-			Assert.InRange(SpiralSnow.TotalCount, 0, max);
+			Assert.InRange(SpiralSnow.TotalCount, 0, cap);
 			wait = spawned > 0 ? 0 : wait;
 		}
 	}

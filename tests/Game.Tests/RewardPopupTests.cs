@@ -114,6 +114,9 @@ public class RewardPopupTests
 		JPMAlarm.RegisterDay7RewardAlarm();
 		Assert.Empty(Alarm.Registered);
 		Assert.True(JPMAlarm.IsExpiredSevenDaysDailyReward());
+		Scene.ShowPopup("Day7RewardPopup");
+		Assert.Equal("FAIL", PlayerPrefs.GetString("REWARD_6"));
+		Assert.Equal(1, Wallet.GetItemCount("hammer"));
 	}
 
 	[Fact]
