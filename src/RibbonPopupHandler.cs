@@ -42,7 +42,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
   private void Awake()
   {
-    Director.InspectPublicField((object) this);
+    Director.InspectPublicField(this);
     this.contents.localPosition = Vector3.up * 15f;
     // Capture the layout positions before InitMissionClearObject moves these objects off-screen.
     // The clear animation tweens them back to these values.
@@ -100,7 +100,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
   private void ArrangeMission(Level level)
   {
-    Debugger.Assert(level != null, "PlayReadyPopupHandler.ArrangeMission : Level is null.");
+    Debugger.Assert(level != null, "RibbonPopupHandler.ArrangeMission : Level is null.");
     for (int index = 0; index < this.missionIcons.Length; ++index)
       this.missionIcons[index].gameObject.SetActive(true);
     for (int index = 0; index < this.missionTexts.Length; ++index)
@@ -112,7 +112,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     {
       // Slots fill in the order of these checks, and the first check that finds all four slots
       // taken returns. Later goals, the yeti briefing and the score branch are then skipped.
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_bgice";
       this.missionIcons[this.missionCount].gameObject.transform.localScale = Vector3.one * 0.8f;
@@ -122,7 +122,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     }
     if (level.isClearChocolateGame)
     {
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_snowman";
       this.missionIcons[this.missionCount].gameObject.transform.localScale = Vector3.one * 0.8f;
@@ -132,7 +132,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     }
     if (level.isClearSpiralSnowGame)
     {
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_spiralsnow";
       this.missionTexts[this.missionCount].text = level.spiralSnowCollectGoal.ToString();
@@ -141,7 +141,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     }
     if (level.isClearCageGame)
     {
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_cage";
       this.missionIcons[this.missionCount].gameObject.transform.localScale = Vector3.one * 0.8f;
@@ -151,7 +151,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     }
     if (level.isClearSnowGame)
     {
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_snow";
       this.missionIcons[this.missionCount].gameObject.transform.localScale = Vector3.one * 0.8f;
@@ -163,7 +163,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     {
       for (int index = 0; index < level.numToGet.Length; ++index)
       {
-        if (this.missionCount >= 4)
+        if (this.missionCount >= MAX_COUNT)
           return;
         if (level.numToGet[index] > 0)
         {
@@ -178,7 +178,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     {
       if (level.icePop > 0)
       {
-        if (this.missionCount >= 4)
+        if (this.missionCount >= MAX_COUNT)
           return;
         this.missionIcons[this.missionCount].spriteName = "mission_collect_01";
         this.missionTexts[this.missionCount].text = level.icePop.ToString();
@@ -187,7 +187,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
       }
       if (level.icecreamCone > 0)
       {
-        if (this.missionCount >= 4)
+        if (this.missionCount >= MAX_COUNT)
           return;
         this.missionIcons[this.missionCount].spriteName = "mission_collect_02";
         this.missionTexts[this.missionCount].text = level.icecreamCone.ToString();
@@ -199,7 +199,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     {
       for (int index = 0; index < level.specialJewels.Length; ++index)
       {
-        if (this.missionCount >= 4)
+        if (this.missionCount >= MAX_COUNT)
           return;
         if (level.specialJewels[index] > 0)
         {
@@ -213,7 +213,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     }
     if (level.isPenguinGame)
     {
-      if (this.missionCount >= 4)
+      if (this.missionCount >= MAX_COUNT)
         return;
       this.missionIcons[this.missionCount].spriteName = "mission_penguin";
       this.missionIcons[this.missionCount].gameObject.transform.localScale = Vector3.one * 0.8f;
@@ -291,7 +291,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         break;
       // Reached only when missionCount is above 4 or negative, and in both cases the assert fails.
       default:
-        Debugger.Assert(this.missionCount > 0 && this.missionCount <= 4);
+        Debugger.Assert(this.missionCount > 0 && this.missionCount <= MAX_COUNT);
         break;
     }
   }
@@ -316,7 +316,7 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
       case 5:
         return "block_orange";
       default:
-        return (string) null;
+        return null;
     }
   }
 
@@ -347,13 +347,13 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
       case 8:
         return "mission_rb_rb";
       default:
-        return (string) null;
+        return null;
     }
   }
 
   private bool IsBasicMode(Level level)
   {
-    if (level.isClearShadedGame || level.isClearChocolateGame || (level.isClearSpiralSnowGame || level.isClearCageGame) || (level.isClearSnowGame || level.isGetTypesGame || (level.isTreasureGame || level.isSpecialJewelGame)) || (level.isPenguinGame || level.isYetiGame))
+    if (level.isClearShadedGame || level.isClearChocolateGame || level.isClearSpiralSnowGame || level.isClearCageGame || level.isClearSnowGame || level.isGetTypesGame || level.isTreasureGame || level.isSpecialJewelGame || level.isPenguinGame || level.isYetiGame)
       return false;
     return true;
   }
@@ -362,18 +362,18 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
   {
     // Half the visible world size. The clouds start at the screen's side edges, the characters 2
     // units further out, and the colored paper at the top edge.
-    Vector2 vector2 = RibbonPopupHandler.GetScreenSize() / 2f;
-    this.coloredPaper.transform.localPosition = new Vector3(this.coloredPaper.transform.localPosition.x, vector2.y, this.coloredPaper.transform.localPosition.z);
+    Vector2 halfScreenSize = RibbonPopupHandler.GetScreenSize() / 2f;
+    this.coloredPaper.transform.localPosition = new Vector3(this.coloredPaper.transform.localPosition.x, halfScreenSize.y, this.coloredPaper.transform.localPosition.z);
     // Y scale 0 lets the background grow vertically. The other pieces start at scale 0 or alpha 0,
     // so each tween grows or fades them into view.
     this.background.transform.localScale = new Vector3(1f, 0.0f, 1f);
     this.fruits[0].transform.localScale = Vector3.zero;
     this.fruits[1].transform.localScale = Vector3.zero;
-    this.clouds[0].transform.localPosition = new Vector3(-vector2.x, this.clouds[0].transform.localPosition.y, this.clouds[0].transform.localPosition.z);
-    this.clouds[1].transform.localPosition = new Vector3(vector2.x, this.clouds[1].transform.localPosition.y, this.clouds[1].transform.localPosition.z);
+    this.clouds[0].transform.localPosition = new Vector3(-halfScreenSize.x, this.clouds[0].transform.localPosition.y, this.clouds[0].transform.localPosition.z);
+    this.clouds[1].transform.localPosition = new Vector3(halfScreenSize.x, this.clouds[1].transform.localPosition.y, this.clouds[1].transform.localPosition.z);
     this.rainbow.transform.localScale = Vector3.zero;
-    this.characters[0].gameObject.transform.localPosition = new Vector3(-vector2.x - 2f, this.characters[0].transform.localPosition.y, this.characters[0].transform.localPosition.z);
-    this.characters[1].gameObject.transform.localPosition = new Vector3(vector2.x + 2f, this.characters[1].transform.localPosition.y, this.characters[1].transform.localPosition.z);
+    this.characters[0].gameObject.transform.localPosition = new Vector3(-halfScreenSize.x - 2f, this.characters[0].transform.localPosition.y, this.characters[0].transform.localPosition.z);
+    this.characters[1].gameObject.transform.localPosition = new Vector3(halfScreenSize.x + 2f, this.characters[1].transform.localPosition.y, this.characters[1].transform.localPosition.z);
     this.characters[0].color = new Color(1f, 1f, 1f, 0.0f);
     this.characters[1].color = new Color(1f, 1f, 1f, 0.0f);
     this.trumpet[0].transform.localScale = Vector3.zero;
@@ -387,15 +387,15 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     // Timeline: wait 0–0.3 s, slide in 0.3–0.6 s, hold 0.6–2.1 s, slide out 2.1–2.4 s, then close.
     // Contents start 18 units up and return there.
     this.contents.transform.localPosition = new Vector3(0.0f, 18f, 0.0f);
-    Sequence sequence = new Sequence(new SequenceParms().IntId(this.gameObject.GetInstanceID()).OnComplete((TweenDelegate.TweenCallback) (() => Scene.ClosePopup((object) null))));
+    Sequence sequence = new Sequence(new SequenceParms().IntId(this.gameObject.GetInstanceID()).OnComplete(() => Scene.ClosePopup(null)));
     sequence.AppendInterval(0.3f);
-    sequence.Append((IHOTweenComponent) HOTween.To((object) this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", (object) new Vector3(0.0f, 0.0f, 0.0f)).Ease(EaseType.EaseOutBack)));
+    sequence.Append(HOTween.To(this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", new Vector3(0.0f, 0.0f, 0.0f)).Ease(EaseType.EaseOutBack)));
     // These callback times are absolute and match the appended offsets. Changing an interval or
     // duration means moving 0.3 and 2.1 too.
-    sequence.InsertCallback(0.3f, (TweenDelegate.TweenCallback) (() => BMSoundHelper.Play("popup", false, 1f)));
+    sequence.InsertCallback(0.3f, () => BMSoundHelper.Play("popup", false, 1f));
     sequence.AppendInterval(1.5f);
-    sequence.Append((IHOTweenComponent) HOTween.To((object) this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", (object) new Vector3(0.0f, 18f, 0.0f)).Ease(EaseType.EaseInBack)));
-    sequence.InsertCallback(2.1f, (TweenDelegate.TweenCallback) (() => BMSoundHelper.Play("popdown", false, 1f)));
+    sequence.Append(HOTween.To(this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", new Vector3(0.0f, 18f, 0.0f)).Ease(EaseType.EaseInBack)));
+    sequence.InsertCallback(2.1f, () => BMSoundHelper.Play("popdown", false, 1f));
     sequence.Play();
   }
 
@@ -405,27 +405,27 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     this.contents.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
     // Timeline: background 0.3 s, fruits 0.7 s, clouds and rainbow 0.8 s, characters slide and
     // fade in at 0.9 s, stars 1.0 s, trumpets 1.4–2.8 s, slide out 3.0–3.3 s, then close.
-    Sequence sequence = new Sequence(new SequenceParms().IntId(this.gameObject.GetInstanceID()).OnComplete((TweenDelegate.TweenCallback) (() => Scene.ClosePopup((object) null))));
-    float num = 0.4f;
-    sequence.Insert(0.3f, (IHOTweenComponent) HOTween.To((object) this.background.transform, 0.2f, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.15f)));
-    sequence.InsertCallback(0.3f, (TweenDelegate.TweenCallback) (() => BMSoundHelper.Play("popup", false, 1f)));
-    sequence.Insert(0.7f, (IHOTweenComponent) HOTween.To((object) this.fruits[0].transform, num, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f))));
-    sequence.Insert(0.7f, (IHOTweenComponent) HOTween.To((object) this.fruits[1].transform, num, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f))));
-    sequence.Insert(0.8f, (IHOTweenComponent) HOTween.To((object) this.clouds[0].transform, num, new TweenParms().Prop("localPosition", (object) this.cloud0OriginalPosition)));
-    sequence.Insert(0.8f, (IHOTweenComponent) HOTween.To((object) this.clouds[1].transform, num, new TweenParms().Prop("localPosition", (object) this.cloud1OriginalPosition)));
-    sequence.Insert(0.8f, (IHOTweenComponent) HOTween.To((object) this.rainbow.transform, num, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f))));
-    sequence.Insert(0.9f, (IHOTweenComponent) HOTween.To((object) this.characters[0].gameObject.transform, num, new TweenParms().Prop("localPosition", (object) this.character0OriginalPosition)));
-    sequence.Insert(0.9f, (IHOTweenComponent) HOTween.To((object) this.characters[1].gameObject.transform, num, new TweenParms().Prop("localPosition", (object) this.character1OriginalPosition)));
-    sequence.Insert(0.9f, (IHOTweenComponent) HOTween.To((object) this.characters[0], num, new TweenParms().Prop("color", (object) new Color(1f, 1f, 1f, 1f))));
-    sequence.Insert(0.9f, (IHOTweenComponent) HOTween.To((object) this.characters[1], num, new TweenParms().Prop("color", (object) new Color(1f, 1f, 1f, 1f))));
-    sequence.Insert(1f, (IHOTweenComponent) HOTween.To((object) this.circleStars[0].transform, num, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f))));
-    sequence.Insert(1f, (IHOTweenComponent) HOTween.To((object) this.circleStars[1].transform, num, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f))));
+    Sequence sequence = new Sequence(new SequenceParms().IntId(this.gameObject.GetInstanceID()).OnComplete(() => Scene.ClosePopup(null)));
+    float duration = 0.4f;
+    sequence.Insert(0.3f, HOTween.To(this.background.transform, 0.2f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.15f)));
+    sequence.InsertCallback(0.3f, () => BMSoundHelper.Play("popup", false, 1f));
+    sequence.Insert(0.7f, HOTween.To(this.fruits[0].transform, duration, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f))));
+    sequence.Insert(0.7f, HOTween.To(this.fruits[1].transform, duration, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f))));
+    sequence.Insert(0.8f, HOTween.To(this.clouds[0].transform, duration, new TweenParms().Prop("localPosition", this.cloud0OriginalPosition)));
+    sequence.Insert(0.8f, HOTween.To(this.clouds[1].transform, duration, new TweenParms().Prop("localPosition", this.cloud1OriginalPosition)));
+    sequence.Insert(0.8f, HOTween.To(this.rainbow.transform, duration, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f))));
+    sequence.Insert(0.9f, HOTween.To(this.characters[0].gameObject.transform, duration, new TweenParms().Prop("localPosition", this.character0OriginalPosition)));
+    sequence.Insert(0.9f, HOTween.To(this.characters[1].gameObject.transform, duration, new TweenParms().Prop("localPosition", this.character1OriginalPosition)));
+    sequence.Insert(0.9f, HOTween.To(this.characters[0], duration, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 1f))));
+    sequence.Insert(0.9f, HOTween.To(this.characters[1], duration, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 1f))));
+    sequence.Insert(1f, HOTween.To(this.circleStars[0].transform, duration, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f))));
+    sequence.Insert(1f, HOTween.To(this.circleStars[1].transform, duration, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f))));
     // OnEnterPopup hides the colored paper, and it shows again only once this sequence starts.
-    sequence.InsertCallback(0.0f, (TweenDelegate.TweenCallback) (() => this.coloredPaper.SetActive(true)));
-    sequence.Insert(1.4f, (IHOTweenComponent) HOTween.To((object) this.trumpet[0].transform, 1.4f, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.5f)));
-    sequence.Insert(1.4f, (IHOTweenComponent) HOTween.To((object) this.trumpet[1].transform, 1.4f, new TweenParms().Prop("localScale", (object) new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.5f)));
-    sequence.Insert(3f, (IHOTweenComponent) HOTween.To((object) this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", (object) new Vector3(0.0f, 18f, 0.0f)).Ease(EaseType.EaseInBack)));
-    sequence.InsertCallback(3f, (TweenDelegate.TweenCallback) (() => BMSoundHelper.Play("popdown", false, 1f)));
+    sequence.InsertCallback(0.0f, () => this.coloredPaper.SetActive(true));
+    sequence.Insert(1.4f, HOTween.To(this.trumpet[0].transform, 1.4f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.5f)));
+    sequence.Insert(1.4f, HOTween.To(this.trumpet[1].transform, 1.4f, new TweenParms().Prop("localScale", new Vector3(1f, 1f, 1f)).Ease(EaseType.EaseOutElastic, 0.0f, 0.5f)));
+    sequence.Insert(3f, HOTween.To(this.contents.transform, 0.3f, new TweenParms().Prop("localPosition", new Vector3(0.0f, 18f, 0.0f)).Ease(EaseType.EaseInBack)));
+    sequence.InsertCallback(3f, () => BMSoundHelper.Play("popdown", false, 1f));
     sequence.Play();
   }
 
@@ -435,16 +435,16 @@ public class RibbonPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
   /// </summary>
   private static Vector2 GetScreenSize()
   {
-    Vector3 vector3_1 = Camera.main.ViewportToWorldPoint(new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
-    Vector3 vector3_2 = Camera.main.ViewportToWorldPoint(new Vector3(1f, 1f, Camera.main.nearClipPlane));
-    return new Vector2(vector3_2.x - vector3_1.x, vector3_2.y - vector3_1.y);
+    Vector3 bottomLeft = Camera.main.ViewportToWorldPoint(new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
+    Vector3 topRight = Camera.main.ViewportToWorldPoint(new Vector3(1f, 1f, Camera.main.nearClipPlane));
+    return new Vector2(topRight.x - bottomLeft.x, topRight.y - bottomLeft.y);
   }
 
   /// <summary>
   /// Editor context-menu entry that finishes the running sequence the same way a tap does.
   /// </summary>
   [ContextMenu("Skip")]
-  private void OnclickAnimationSkip()
+  private void OnClickAnimationSkip()
   {
     HOTween.Complete(this.gameObject.GetInstanceID());
   }
