@@ -47,7 +47,7 @@ public class LevelItem : BMRecycler
 
 	private void Awake()
 	{
-		this.boxCollider = base.GetComponent<BoxCollider>();
+		this.boxCollider = GetComponent<BoxCollider>();
 	}
 
 	public void UpdateItem(Data.Theme _theme, Data.Level _level)
