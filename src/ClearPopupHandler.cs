@@ -97,12 +97,12 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		this.currentLevel = this.info.level;
 		this.episode = DataContainer<Root>.Data.GetEpisode(DataContainer<Root>.Data.currentTheme, this.currentLevel);
 
-		this.title.text = string.Format("Level {0}", (object)this.currentLevel.GlobalIndex);
+		this.title.text = string.Format("Level {0}", this.currentLevel.GlobalIndex);
 		this.title.Commit();
 		this.coinText.text = "+ 0";
 		this.coinText.Commit();
 
-		this.scoreText.text = string.Format("{0:#,###0}", (object)this.info.score);
+		this.scoreText.text = string.Format("{0:#,###0}", this.info.score);
 		this.scoreText.Commit();
 
 		this.nextButton.gameObject.SetActive(true);
@@ -117,7 +117,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 			this.buttons[i].ResetButton();
 		}
 
-		// No code shown assigns any other value, so the rate/share panel logic never runs.
+		// Nothing assigns any other value, so the rate/share panel logic never runs.
 		this.panelType = PANEL_TYPE.NONE;
 
 		this.ShowStarEffect(this.info.currGrade, new Action(OnCompleteStarEffect));

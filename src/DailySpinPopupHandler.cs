@@ -148,8 +148,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		if (mIsPlaying)
 			yield break;
 		mIsPlaying = true;
-		float InitialAngle = 0f;
-		InitialAngle = _Wheel.rotation.eulerAngles.z;
+		float InitialAngle = _Wheel.rotation.eulerAngles.z;
 		// The shortest signed turn is made positive so the wheel always turns forward, then whole
 		// extra turns are added; CeilToInt on 2..4 gives 2, 3 or 4 full cycles.
 		float TotalRotation = Mathf.DeltaAngle(InitialAngle, ElementAngle);
@@ -171,8 +170,7 @@ public class DailySpinPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		// Clearing mIsPlaying elsewhere stops this loop at the next frame and skips the callback.
 		while (true)
 		{
-			bool finished = false;
-			finished = UpdateRotation(InitialAngle, TotalRotation, InitialTime, TotalTime, centerTime);
+			bool finished = UpdateRotation(InitialAngle, TotalRotation, InitialTime, TotalTime, centerTime);
 			if (finished)
 				break;
 			yield return null;

@@ -26,8 +26,6 @@ public class LoadingHandler : MonoBehaviour {
         if(val > 1)
             val = 1f;
 
-        int progress = (int)(val * 100f);
-
         float pVal = 1 - val;
 
         // The offset slides from 1 to 0 as loading fills. For example, progress 0.5 gives 0.61, so

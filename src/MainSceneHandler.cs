@@ -161,7 +161,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
 	private bool IsDailyRewardChance()
 	{
-		DateTime rewardDate = default(DateTime);
+		DateTime rewardDate;
 		// True when the stored date is missing, unparsable or already past.
 		return !DateTime.TryParse(PlayerPrefs.GetString("dailyRewardDate"), out rewardDate) || rewardDate < DateTime.Now;
 	}

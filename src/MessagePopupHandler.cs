@@ -82,7 +82,7 @@ public class MessagePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
          BMSoundHelper.Play("button_click");
 
 		// name 만 string 으로 보낸다
-		string strName = ((UnityEngine.Object)item.gameObject).name;
+		string strName = item.gameObject.name;
 		// 팝업을 닫으면서 string 값을 리턴함
         Scene.ClosePopup(strName);
     }

@@ -143,8 +143,6 @@ public class PlayReadyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         Debugger.Assert(level != null, "PlayReadyPopupHandler.ArrangeMission : Level is null.");
 
         missionBriefing.gameObject.SetActive(false);
-   
-        string text = string.Empty;
 
         // The scale and visibility of every slot are reset, because earlier opens may have shrunk
         // or hidden some.

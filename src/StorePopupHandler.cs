@@ -203,7 +203,7 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 			}
 		}
 		
-		scroll.ContentLength = (float)itemCount * 2.2f;
+		scroll.ContentLength = itemCount * 2.2f;
 	}		
 	
 	private void UpdateCoin () 
@@ -215,8 +215,7 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	private void ShowRewardPopup(int rewardCount)
 	{
 		// draw reward
-		RewardItem item;
-		item = new RewardItem();
+		RewardItem item = new RewardItem();
 		
 		item.Type = REWARD_ITEM_TYPE.COIN;
 		item.Count = rewardCount;
