@@ -1051,7 +1051,7 @@ public class MultiMission : MonoBehaviour
             // Zero goals leaves every slot hidden and raises the assert; more than four cannot
             // happen, because UpdateMission stops at MAX_COUNT.
             default:
-                Debugger.Assert(missionCount > 0 && missionCount <= 4);
+                Debugger.Assert(missionCount > 0 && missionCount <= MAX_COUNT);
                 break;
         }
     }

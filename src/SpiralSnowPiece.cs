@@ -58,12 +58,11 @@ public class SpiralSnowPiece : PieceDefinition {
 		
 		BMSoundHelper.Play("spiralsnow_destroy", false, 1f);
 		if(JMFUtils.GM.CurrentLevel.isYetiGame)	{
-			int ATTACK_1_INDEX = 6;
-			if(JMFUtils.GM.CurrentLevel.yetiAttackBlocks[ATTACK_1_INDEX] && Yeti.Current != null) {
-				YetiAttackBall b_obj = BMPool.GetItem<YetiAttackBall>("YetiAttackBall",JMFUtils.GM.transform);
-				b_obj.SetSprite(gp.PD.GetMold(gp.ColorIndex).GetComponent<SpriteRenderer>().sprite);
-				b_obj.transform.position = gp.Owner.Position;
-				b_obj.Play(gp.GO.transform.localScale,gp.ColorIndex);
+			if(JMFUtils.GM.CurrentLevel.yetiAttackBlocks[(int)YETI_ATTACK_BLOCK_TYPE.SPIRALSNOW] && Yeti.Current != null) {
+				YetiAttackBall attackBall = BMPool.GetItem<YetiAttackBall>("YetiAttackBall",JMFUtils.GM.transform);
+				attackBall.SetSprite(gp.PD.GetMold(gp.ColorIndex).GetComponent<SpriteRenderer>().sprite);
+				attackBall.transform.position = gp.Owner.Position;
+				attackBall.Play(gp.GO.transform.localScale,gp.ColorIndex);
 			}
 		} else {
 			GM.IncreaseSpiralSnow (gp);
