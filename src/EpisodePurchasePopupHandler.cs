@@ -72,7 +72,7 @@ public class EpisodePurchasePopupHandler : MonoBehaviour, IHandlerBase, IPopupWn
 
 	private void OnClickUnlock(tk2dUIItem item)
 	{
-		Debugger.Assert(this.episode != null, "EpisodePurchasePopupHandler.SetRequireStarCount : Param is wrong.");
+		Debugger.Assert(this.episode != null, "EpisodePurchasePopupHandler.OnClickUnlock : Param is wrong.");
 
 		BMSoundHelper.Play("button_click", false, 1f);
 

@@ -53,7 +53,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
     public GAME_ITEM equipment;
 
     /// <summary>
-    /// Equipping an booster pulls its button to z = -10, in front of the board mask, so the
+    /// Equipping a booster pulls its button to z = -10, in front of the board mask, so the
     /// equipped button stays visible. Going back to NONE restores every button to z = 0 and turns
     /// every toggle off.
     /// </summary>
@@ -650,7 +650,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
         UpdateMaskPosition( height );
         UpdateMaskSize();
         UpdateItemTextPosition();
-        UpdateWarningMesssgePosition( height );
+        UpdateWarningMessagePosition( height );
     }
 
     private void UpdateMaskPosition( float height ) {
@@ -663,7 +663,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
     /// Puts the warning message on the top edge of the mask, raised by height, and at z = -1 so it
     /// sits in front of the mask.
     /// </summary>
-    private void UpdateWarningMesssgePosition( float height ) {
+    private void UpdateWarningMessagePosition( float height ) {
         Vector3 warningPos = Vector3.zero;
         warningPos.y = mask.transform.localPosition.y;
         warningPos.y += mask.size.y * 0.5f + height;
@@ -722,10 +722,10 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay {
 
         // The mask width comes from the span measured with GM[ x, y ] and the height from the one
         // measured with GM[ y, x ]. Each span is scaled by the panel size GM.Size.
-        float width2 = maxHeight * JMFUtils.GM.Size;
-        float height2 = maxWidth * JMFUtils.GM.Size;
+        float maskWidth = maxHeight * JMFUtils.GM.Size;
+        float maskHeight = maxWidth * JMFUtils.GM.Size;
 
-        mask.size = new Vector2( width2, height2 );
+        mask.size = new Vector2( maskWidth, maskHeight );
         mask.Build();
     }
 

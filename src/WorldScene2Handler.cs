@@ -269,7 +269,6 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 	IEnumerator CoRewardJewelBox()
 	{
 		Data.Episode episode = DataContainer<Data.Root>.Data.GetEpisode(DataContainer<Data.Root>.Data.currentTheme, currentLevel);
-		int lvIdx = episode.levels.Count - 1;		
 		if(!episode.record.GainedReward && currentLevel.record.Cleared && episode.rewardCoin > 0)
 		{
 			isMove = true;
@@ -614,9 +613,9 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 
 		scrollIndex = gIdx-1;	
 
-		float yInterval = -30f;
+		float xInterval = -30f;
 		// Each map lies 30 units further left, so map 3 moves the root to x = -60.
-		themeRoot.transform.localPosition = new Vector3(yInterval * (gIdx-1), 0f, 0f);
+		themeRoot.transform.localPosition = new Vector3(xInterval * (gIdx-1), 0f, 0f);
 
 		Scene.SendMessage<WorldOverlayHandler> ("CloseMinimap", null, SendMessageOptions.RequireReceiver);
 	
@@ -729,7 +728,7 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 		// Both keys hold DateTime.Now.ToString() and are read back with DateTime.Parse, so the
 		// same culture must write and read them.
 		string startDay = PlayerPrefs.GetString("REWARD_START", "NONE");
-		string timeTamp = PlayerPrefs.GetString("REWARD_TIME", "NONE");
+		string timeStamp = PlayerPrefs.GetString("REWARD_TIME", "NONE");
 
 		// On the first run the seven-day period starts now, and the popup is shown at once.
 		if(startDay.Equals("NONE"))
@@ -750,7 +749,7 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		else
 		{
-			if(timeTamp.Equals("NONE"))	
+			if(timeStamp.Equals("NONE"))	
 			{			
 				PopupQueue.Show("Day7RewardPopup", null, result=>{			
 					
@@ -769,7 +768,7 @@ public class WorldScene2Handler : MonoBehaviour, IHandlerBase, IGameScene
 				// passed since REWARD_TIME; after that only the callback runs.
 				if(tsp1.Days < 7)
 				{
-					TimeSpan tsp2 = DateTime.Now - DateTime.Parse(timeTamp);
+					TimeSpan tsp2 = DateTime.Now - DateTime.Parse(timeStamp);
 					
 					if(tsp2.Days > 0)
 					{

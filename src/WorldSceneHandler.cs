@@ -75,10 +75,10 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                     item.splinePos = i * levelTerm;
                     item.transform.position = pos;
                     
-                    var e = item.GetComponent<LevelItem>();
-                    episodeGateDic.Add(theme.episodes[ei].levels[li], e);
-                    Debugger.Assert(e != null);
-                    e.UpdateItem(theme, theme.episodes[ei].levels[li]);
+                    var levelItem = item.GetComponent<LevelItem>();
+                    episodeGateDic.Add(theme.episodes[ei].levels[li], levelItem);
+                    Debugger.Assert(levelItem != null);
+                    levelItem.UpdateItem(theme, theme.episodes[ei].levels[li]);
                     
                     // The star check runs before the gate is drawn, so the gate shows an unlock
                     // earned since the last visit.
@@ -92,22 +92,22 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                         }
                             
                         // 에피소드 첫번째 레벨인 경우 에피소드 게이트 표시
-                        e.SetEpisodeGate(theme.episodes[ei]);
+                        levelItem.SetEpisodeGate(theme.episodes[ei]);
                         
                         // 에피소드 첫번째 레벨이 열려있으면 잠금표시 제거 (열수있다는 표시)
                         if(theme.episodes[ei].levels[li].Opened)
-                            e.SetEpisodeSign(theme.episodes[ei]);
+                            levelItem.SetEpisodeSign(theme.episodes[ei]);
                     }
                     
                     if(li == theme.episodes[ei].levels.Count - 1)
                     {
                         // 에피소드 마지막 레벨인 경우 보석상자 표시
-                        e.SetJewelBox(theme.episodes[ei]);
+                        levelItem.SetJewelBox(theme.episodes[ei]);
                         // SetJewelBox redraws every episode's box through this map.
-                        jewelBoxDic.Add(theme.episodes[ei], e);
+                        jewelBoxDic.Add(theme.episodes[ei], levelItem);
                     }
                     
-                    levelItems.Add(e);
+                    levelItems.Add(levelItem);
                     i++;
                 }
             }
@@ -203,7 +203,7 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     
     private void MoveCharacter(string moveType)
     {
-        bool toThemeIsNew = true;
+        bool useSpline = true;
 		
         if(currentLevel.GlobalIndex >= lastLevel){
             // 마지막 레벨은 무조건 움직이지 않음   
@@ -228,7 +228,7 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                 toTheme = DataContainer<Data.Root>.Data.currentTheme;
                 fromLevel = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index-1].levels[fi];
                 toLevel = currentLevel;
-                toThemeIsNew = false;
+                useSpline = false;
             }
             else{
                 // 평소
@@ -244,8 +244,7 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
             Debugger.Assert(fromLevel != null, "MoveCharacter : Null fromLevel");
             Debugger.Assert(toLevel != null, "MoveCharacter : Null toLevel");
             
-             // toThemeIsNew is passed on as useSpline.
-             StartCoroutine(CoRewardJewelBox(fromTheme, toTheme, fromLevel, toLevel, toThemeIsNew, moveType));
+            StartCoroutine(CoRewardJewelBox(fromTheme, toTheme, fromLevel, toLevel, useSpline, moveType));
         }
         else
         {
