@@ -235,7 +235,6 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		// 0.3 s, so all three end at 0.5 + 0.9 = 1.4 s.
 		float duration = 0.6f - starCount * 0.1f;
 		float time = 0.5f;
-		int soundIndex = 0;
 		this.seq = new Sequence(new SequenceParms().OnComplete(new TweenDelegate.TweenCallback(() =>
 		{
 			callback();

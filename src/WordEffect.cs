@@ -33,7 +33,6 @@ public class WordEffect : BMRecycler
 		Vector3 targetPos = Vector3.zero;
 		this.transform.localPosition = targetPos;
 		image.color = new Color(1f, 1f, 1f, 0f);
-		Color targetColor = new Color(1f, 1f, 1f, 0f);
 		// The enum value is cast straight to an index, so WORD_TYPE order must match WORDS; a
 		// value outside 0..4 throws here.
 		image.spriteName = WORDS[(int)wordType];
